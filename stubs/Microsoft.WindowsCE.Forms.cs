@@ -1,5 +1,4 @@
 // Stand-in for the .NET Compact Framework's Microsoft.WindowsCE.Forms: a MessageWindow whose title and WndProc are handed to the ZBCRLIB.DLL stand-in.
-using System;
 using System.Runtime.InteropServices;
 
 namespace Microsoft.WindowsCE.Forms
