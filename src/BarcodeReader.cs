@@ -176,9 +176,9 @@ namespace ZBCRLIB
 			set { 
 				char[] Buf = new char[MAX_PATH];
 				// An empty value sends a zero-filled buffer of MAX_PATH chars; a non-empty value
-				// sends exactly its own chars, with no terminating zero appended.
+				// sends its own chars and a terminating zero.
 				if(value.Length!=0)
-					Buf = value.ToCharArray();
+					Buf = (value + "\0").ToCharArray();
 				ZBCRSetPrefix(Buf);
 			}
 		}
@@ -195,7 +195,7 @@ namespace ZBCRLIB
 			set { 
 				char[] Buf = new char[MAX_PATH];
 				if(value.Length!=0)
-					Buf = value.ToCharArray();
+					Buf = (value + "\0").ToCharArray();
 				ZBCRSetSuffix(Buf);
 			}
 		}
