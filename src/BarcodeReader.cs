@@ -249,9 +249,7 @@ namespace ZBCRLIB
 
 		protected override void WndProc(ref Microsoft.WindowsCE.Forms.Message m)
 		{
-			int wmMsg = m.Msg;
-
-			if (wmMsg == WM_BCR_NOTIFY)
+			if (m.Msg == WM_BCR_NOTIFY)
 			{
 				this.callback();
 			}
