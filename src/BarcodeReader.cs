@@ -29,7 +29,7 @@ namespace ZBCRLIB
 
 	public class NotifyEventArgs : System.EventArgs
 	{
-		private const int MAX_PATH = 1024;
+		private const int MAX_BARCODE = 1024;
 		private string m_BarcodeData = ""; 
 
 		[DllImport ("ZBCRLIB.DLL", SetLastError = true)]
@@ -56,14 +56,14 @@ namespace ZBCRLIB
 
 		internal void GetBarcodeData()
 		{
-			char[] Buf = new char[MAX_PATH];
+			char[] Buf = new char[MAX_BARCODE];
 			if(ZBCRGetLastBarcode(Buf))
 			{
 				int i=0;
-				// The i < MAX_PATH test runs after Buf[i] is read, so it cannot stop the scan at
+				// The i < MAX_BARCODE test runs after Buf[i] is read, so it cannot stop the scan at
 				// the end of the buffer; the loop relies on the library writing a terminating zero
 				// within 1024 chars.
-				for(;(Buf[i]!=0)&&(i<MAX_PATH); i++);
+				for(;(Buf[i]!=0)&&(i<MAX_BARCODE); i++);
 				m_BarcodeData = new string(Buf, 0, i);
 			}
 			else m_BarcodeData = "";
