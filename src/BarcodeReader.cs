@@ -85,8 +85,7 @@ namespace ZBCRLIB
 		public BarcodeReader()
 		{
 			barcodeMsgWnd = new BarcodeMessageWindow(new ScanDoneCallback(ScanDone));
-			// The window title is set to a fixed name, which is the only way the shown code
-			// exposes this window.
+			// The driver sends its notifications to the window with this title.
 			barcodeMsgWnd.Text = "BCRNotifyWnd";
 		}
 
